@@ -29,8 +29,8 @@ namespace ModCheckerLib
             entity.Channels = fileReader.WaveFormat.Channels;
             entity.SampleRate = fileReader.WaveFormat.SampleRate;
             entity.CompletePath = input;
-            entity.FileName = input.Substring(input.LastIndexOf("\\")+1, input.Length - input.LastIndexOf("\\")-1);
-            entity.Path = input.Substring(0, input.LastIndexOf("\\"));
+            entity.FileName = input.Substring(input.LastIndexOf(Path.DirectorySeparatorChar)+1, input.Length - input.LastIndexOf(Path.DirectorySeparatorChar)-1);
+            entity.Path = input.Substring(0, input.LastIndexOf(Path.DirectorySeparatorChar));
 
 
             fileReader.Close();
@@ -60,7 +60,7 @@ namespace ModCheckerLib
 
             if (overwrite == true)
             {
-                string tmpFile = entity.Path + "\\tmpFile.wav";
+                string tmpFile = entity.Path + Path.DirectorySeparatorChar + "tmpFile.wav";
 
                 WaveFileWriter.CreateWaveFile(tmpFile, conversionStream);
 
@@ -76,7 +76,7 @@ namespace ModCheckerLib
             }
             else
             {
-                string newFile = entity.Path + "\\" + prefix + entity.FileName;
+                string newFile = entity.Path + Path.DirectorySeparatorChar + prefix + entity.FileName;
                 WaveFileWriter.CreateWaveFile(newFile, conversionStream);
 
                 fileReader.Close();

@@ -44,9 +44,9 @@ namespace ModCheckerLib
                 return;
             } 
 
-            if (!File.Exists(LogPath + "\\" + FileName))
+            if (!File.Exists(LogPath + Path.DirectorySeparatorChar + FileName))
             {
-                File.Create(LogPath + "\\" + FileName).Close();
+                File.Create(LogPath + Path.DirectorySeparatorChar + FileName).Close();
             }
             else 
             {
@@ -61,11 +61,11 @@ namespace ModCheckerLib
         /// </summary>
         public static void ClearLog()
         {
-            if (File.Exists(LogPath + "\\" + FileName))
+            if (File.Exists(LogPath + Path.DirectorySeparatorChar + FileName))
             {
                
                 string[] line = new string[1];
-                File.WriteAllLines(LogPath + "\\" + FileName, line);
+                File.WriteAllLines(LogPath + Path.DirectorySeparatorChar + FileName, line);
 
             }
         }
@@ -78,7 +78,7 @@ namespace ModCheckerLib
         /// <param name="line">übergibt die eigentliche Log-Nachricht</param>
         public static void WriteLine(string module, string line)
         {
-            if (File.Exists(LogPath + "\\" + FileName))
+            if (File.Exists(LogPath + Path.DirectorySeparatorChar + FileName))
             {
                 while (line.Length == 1 && line.Contains("\n")) {
                     return;
@@ -87,7 +87,7 @@ namespace ModCheckerLib
                 {
                     line = line.Substring(0, line.Length - 2);
                 }
-                StreamWriter sw = File.AppendText(LogPath + "\\" + FileName);
+                StreamWriter sw = File.AppendText(LogPath + Path.DirectorySeparatorChar + FileName);
                 sw.WriteLine(DateTime.Now + "\t\t" + module + "\t\t" + line);
                 sw.Close();
 
@@ -105,7 +105,7 @@ namespace ModCheckerLib
         /// <param name="returns">übergibt die Anzahl der Zeilenumbrüche</param>
         public static void Write(string module, string line, int returns)
         {
-            if (File.Exists(LogPath + "\\" + FileName))
+            if (File.Exists(LogPath + Path.DirectorySeparatorChar + FileName))
             {
                 while (line.Length == 1 && line.Contains("\n"))
                 {
@@ -119,7 +119,7 @@ namespace ModCheckerLib
                 {
                     line += "\n";
                 }
-                StreamWriter sw = File.AppendText(LogPath + "\\" + FileName);
+                StreamWriter sw = File.AppendText(LogPath + Path.DirectorySeparatorChar + FileName);
                 sw.WriteLine(DateTime.Now + "\t\t" + module + "\t\t" + line);
                 sw.Close();
 
@@ -142,9 +142,9 @@ namespace ModCheckerLib
         /// <param name="targetSide">Die Datei in welcher die Exception geworfen wurde.</param>
         public static void WriteException(string module, string message, IDictionary data, string reflectetType, string source, string targetSide)
         {
-            if (File.Exists(LogPath + "\\" + FileName))
+            if (File.Exists(LogPath + Path.DirectorySeparatorChar + FileName))
             {
-                StreamWriter sw = File.AppendText(LogPath + "\\" + FileName);
+                StreamWriter sw = File.AppendText(LogPath + Path.DirectorySeparatorChar + FileName);
                 sw.WriteLine("\t\t\t\t********** START EXCEPTION **********");
                 sw.WriteLine(DateTime.Now + "\t\t" + module + "\t\t" + "Message: " + message);
                 sw.WriteLine(DateTime.Now + "\t\t" + module + "\t\t" + "Klasse: " + reflectetType);

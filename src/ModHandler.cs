@@ -34,12 +34,12 @@ namespace ModCheckerLib
                     Directory.CreateDirectory(tmpPath);
                 }
 
-                string modName = modPath.Substring(modPath.LastIndexOf("\\") + 1, modPath.Length - modPath.LastIndexOf("\\") - 1);
-                Directory.CreateDirectory(tmpPath + "\\" + modName);
+                string modName = modPath.Substring(modPath.LastIndexOf(Path.DirectorySeparatorChar) + 1, modPath.Length - modPath.LastIndexOf(Path.DirectorySeparatorChar) - 1);
+                Directory.CreateDirectory(tmpPath + Path.DirectorySeparatorChar + modName);
 
                 using (ZipFile zip = ZipFile.Read(modPath))
                 {
-                    string targetDir = Path.GetFullPath(tmpPath + "\\" + modName);
+                    string targetDir = Path.GetFullPath(tmpPath + Path.DirectorySeparatorChar + modName);
                     string targetRoot = targetDir.EndsWith(Path.DirectorySeparatorChar.ToString())
                         ? targetDir
                         : targetDir + Path.DirectorySeparatorChar;
@@ -52,11 +52,11 @@ namespace ModCheckerLib
                         {
                             continue;
                         }
-                        entry.Extract(tmpPath + "\\" + modName, ExtractExistingFileAction.OverwriteSilently);
+                        entry.Extract(tmpPath + Path.DirectorySeparatorChar + modName, ExtractExistingFileAction.OverwriteSilently);
                     }
                 }
 
-                return tmpPath + "\\" + modName;
+                return tmpPath + Path.DirectorySeparatorChar + modName;
             }
         }
 
@@ -71,18 +71,18 @@ namespace ModCheckerLib
         /// <param name="overwriteExisting">Sollen Bestehende Zip-Archive Überschrieben werden</param>
         public static void PackMod(string targetFolder, string sourceFolder, bool overwriteExisting)
         {
-            string modName = sourceFolder.Substring(sourceFolder.LastIndexOf("\\") + 1, sourceFolder.Length - sourceFolder.LastIndexOf("\\") - 1);
+            string modName = sourceFolder.Substring(sourceFolder.LastIndexOf(Path.DirectorySeparatorChar) + 1, sourceFolder.Length - sourceFolder.LastIndexOf(Path.DirectorySeparatorChar) - 1);
             using (ZipFile zip = new ZipFile())
             {
                 zip.AddDirectory(sourceFolder);
 
-                if (overwriteExisting && File.Exists(targetFolder + "\\" + modName + ".backup"))
+                if (overwriteExisting && File.Exists(targetFolder + Path.DirectorySeparatorChar + modName + ".backup"))
                 {
                     try
                     {
-                        File.Delete(targetFolder + "\\" + modName + ".backup");
-                        File.Move(targetFolder + "\\" + modName, targetFolder + "\\" + modName + ".backup");
-                        zip.Save(targetFolder + "\\" + modName);
+                        File.Delete(targetFolder + Path.DirectorySeparatorChar + modName + ".backup");
+                        File.Move(targetFolder + Path.DirectorySeparatorChar + modName, targetFolder + Path.DirectorySeparatorChar + modName + ".backup");
+                        zip.Save(targetFolder + Path.DirectorySeparatorChar + modName);
                     }
                     catch (Exception e)
                     {
@@ -93,11 +93,11 @@ namespace ModCheckerLib
                 {
                     try
                     {
-                        if (!File.Exists(targetFolder + "\\" + modName + ".backup"))
+                        if (!File.Exists(targetFolder + Path.DirectorySeparatorChar + modName + ".backup"))
                         {
-                            File.Move(targetFolder + "\\" + modName, targetFolder + "\\" + modName + ".backup");
+                            File.Move(targetFolder + Path.DirectorySeparatorChar + modName, targetFolder + Path.DirectorySeparatorChar + modName + ".backup");
                         }
-                        zip.Save(targetFolder + "\\" + modName);
+                        zip.Save(targetFolder + Path.DirectorySeparatorChar + modName);
                     }
                     catch (Exception e)
                     {
@@ -135,7 +135,7 @@ namespace ModCheckerLib
                     descriptionEntry.Extract(tmpPath, ExtractExistingFileAction.OverwriteSilently);
                 }
 
-                return tmpPath + "\\modDesc.xml";
+                return tmpPath + Path.DirectorySeparatorChar + "modDesc.xml";
             }
         }
 
