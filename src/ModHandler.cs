@@ -150,13 +150,12 @@ namespace ModCheckerLib
         {
             using (ZipFile zip = ZipFile.Read(modPath))
             {
-                zip.RemoveEntry("modDesc.xml");
-
                 zip.Save();
             }
 
             using (ZipFile zip = ZipFile.Read(modPath))
             {
+                zip.RemoveEntry("modDesc.xml");
                 try
                 {
                     zip.AddFile(modDescPath, "");

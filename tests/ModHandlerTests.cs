@@ -125,6 +125,10 @@ namespace ModCheckerLib.Tests
 
             Assert.Equal(new[] { "modDesc.xml", "sounds/motor.txt" }, Entries(mod));
             Assert.Equal("<modDesc version=\"2\"/>", Read(mod, "modDesc.xml"));
+
+            ModHandler.AddModDescToMod(Path.Combine(Dir, "missing.xml"), mod);
+            Assert.Equal(new[] { "modDesc.xml", "sounds/motor.txt" }, Entries(mod));
+            Assert.Equal("<modDesc version=\"2\"/>", Read(mod, "modDesc.xml"));
         }
     }
 }
