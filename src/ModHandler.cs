@@ -150,11 +150,6 @@ namespace ModCheckerLib
         {
             using (ZipFile zip = ZipFile.Read(modPath))
             {
-                zip.Save();
-            }
-
-            using (ZipFile zip = ZipFile.Read(modPath))
-            {
                 zip.RemoveEntry("modDesc.xml");
                 try
                 {
