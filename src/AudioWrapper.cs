@@ -52,11 +52,11 @@ namespace ModCheckerLib
         /// <param name="prefix"></param>
         public static void ConvertToMono(WaveFormatEntity entity, bool overwrite, string prefix)
         {
-            WaveFormat newWaveout = new WaveFormat(entity.SampleRate, entity.Bits, 1);
+            WaveFormat monoFormat = new WaveFormat(entity.SampleRate, entity.Bits, 1);
 
             WaveStream fileReader = new WaveFileReader(entity.CompletePath);
             WaveFormatConversionStream conversionStream =
-                new WaveFormatConversionStream(newWaveout, fileReader);
+                new WaveFormatConversionStream(monoFormat, fileReader);
 
             if (overwrite == true)
             {

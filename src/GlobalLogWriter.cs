@@ -115,7 +115,7 @@ namespace ModCheckerLib
                 {
                     line = line.Substring(0, line.Length - 2);
                 }
-                for (int hh = 0; hh < returns; hh++)
+                for (int i = 0; i < returns; i++)
                 {
                     line += "\n";
                 }
