@@ -80,7 +80,7 @@ namespace ModCheckerLib
         {
             if (File.Exists(LogPath + Path.DirectorySeparatorChar + FileName))
             {
-                while (line.Length == 1 && line.Contains("\n")) {
+                if (line.Length == 1 && line.Contains("\n")) {
                     return;
                 }
                 while (line.EndsWith("\n"))
@@ -107,7 +107,7 @@ namespace ModCheckerLib
         {
             if (File.Exists(LogPath + Path.DirectorySeparatorChar + FileName))
             {
-                while (line.Length == 1 && line.Contains("\n"))
+                if (line.Length == 1 && line.Contains("\n"))
                 {
                     return;
                 }
