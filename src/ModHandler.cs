@@ -15,7 +15,7 @@ namespace ModCheckerLib
     {
         /// <summary>
         /// ExtractMod entpackt ids zip-File und packt die enthaltenden
-        /// Daten in einen Ordner gleichen Namens im Temp-Pfað aus
+        /// Daten in einen Ordner gleichen Namens im Temp-Pfad aus
         /// </summary>
         /// <param name="tmpPath">Pfad, in den das zip-Archiv entpackt werden soll</param>
         /// <param name="modPath">Pfad des zip-Files, welches entpackt werden soll</param>
